@@ -65,6 +65,7 @@ namespace otv
 			}
 			// DisplayMode indexes the layout array, so it must be 0 to 2.
 			iMode = (int)regkey.GetValue("DisplayMode");
+			regkey.Close();
 			MyReSize(iMode);
 			// IE
 			this.webBrowser1.Navigate(new Uri("http://ottava.jp/live/player.php"));
@@ -204,6 +205,7 @@ namespace otv
 				// Written once per loop pass; the value is the same each time.
 				regkey.SetValue("DisplayMode",iMode);
 			}
+			regkey.Close();
 		}
 
 		private void 終了ToolStripMenuItem_Click(object sender, System.EventArgs e)
@@ -215,11 +217,11 @@ namespace otv
 
 		/// <summary>
 		/// Keeps the bounds of the layout being left before switching, but only when it was
-		/// visible.
+		/// visible and not minimized.
 		/// </summary>
 		private void toolStripMenuItem2_Click(object sender, System.EventArgs e)
 		{
-			if(iDisplayMode[iMode, 6] == 0) {
+			if(iDisplayMode[iMode, 6] == 0 && WindowState != FormWindowState.Minimized) {
 				iDisplayMode[iMode, 0]  = this.Left;
 				iDisplayMode[iMode, 1]  = this.Top;
 				iDisplayMode[iMode, 2]  = this.Height;
@@ -231,7 +233,7 @@ namespace otv
 
 		private void toolStripMenuItem3_Click(object sender, System.EventArgs e)
 		{
-			if(iDisplayMode[iMode, 6] == 0) {
+			if(iDisplayMode[iMode, 6] == 0 && WindowState != FormWindowState.Minimized) {
 				iDisplayMode[iMode, 0]  = this.Left;
 				iDisplayMode[iMode, 1]  = this.Top;
 				iDisplayMode[iMode, 2]  = this.Height;
@@ -243,7 +245,7 @@ namespace otv
 
 		private void toolStripMenuItem4_Click(object sender, System.EventArgs e)
 		{
-			if(iDisplayMode[iMode, 6] == 0) {
+			if(iDisplayMode[iMode, 6] == 0 && WindowState != FormWindowState.Minimized) {
 				iDisplayMode[iMode, 0]  = this.Left;
 				iDisplayMode[iMode, 1]  = this.Top;
 				iDisplayMode[iMode, 2]  = this.Height;

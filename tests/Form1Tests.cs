@@ -166,6 +166,18 @@ namespace otv
 				Assert.Equal(new[] { 30, 40, 320, 420 }, Bounds(form));
 				Assert.Equal(new[] { true, false, false }, Checks(form));
 			}
+
+			// Minimized by the title-bar button, the layout is still a shown one while the window
+			// stands off-screen: those bounds are not kept. (Mono reports Minimized only before
+			// the form has a window, so the test starts hidden and sets the shown flag.)
+			Save(0, 1);
+			using (Form1 form = new Form1()) {
+				((int[,])Field(form, "iDisplayMode"))[0, 6] = 0;
+				form.Left = -32000;
+				Item(form, "toolStripMenuItem3").PerformClick();
+				Item(form, "toolStripMenuItem2").PerformClick();
+				Assert.Equal(new[] { 100, 50, 320, 420 }, Bounds(form));
+			}
 		}
 
 		[Fact]
