@@ -127,14 +127,14 @@ namespace otv
 			}
 
             // This key combination moves the page view right by one pixel.
-            if (keyData == (Keys.Space | Keys.Control | Keys.RButton))
+            if (keyData == (Keys.Control | Keys.PageDown))
             {
                 iDisplayMode[iMode, 4]++;
                 IE_Scroll(iDisplayMode[iMode, 4], iDisplayMode[iMode, 5]);
                 return true;
             }
 
-            if (keyData == (Keys.Space | Keys.Control | Keys.LButton))
+            if (keyData == (Keys.Control | Keys.PageUp))
             {
                 // Offsets never go below zero, so the page cannot be shifted past its top or left
                 // edge.

@@ -144,10 +144,10 @@ namespace otv
 					Assert.True(form.Press(Keys.PageUp));
 				Assert.Equal(new[] { 0, form.ClientSize.Height }, new[] { browser.Top, browser.Height });
 
-				Assert.True(form.Press(Keys.Space | Keys.Control | Keys.RButton));
+				Assert.True(form.Press(Keys.Control | Keys.PageDown));
 				Assert.Equal(-2, browser.Left);
 				for (int i = 0; i < 3; i++)
-					Assert.True(form.Press(Keys.Space | Keys.Control | Keys.LButton));
+					Assert.True(form.Press(Keys.Control | Keys.PageUp));
 				Assert.Equal(new[] { 0, form.ClientSize.Width }, new[] { browser.Left, browser.Width });
 			}
 		}
