@@ -61,7 +61,7 @@ namespace otv
 				{
 					// 0x0010 is WM_CLOSE; the other player's window is asked to close before this
 					// one starts.
-					PostMessage(hWnd, 0x0010, new IntPtr(0), new IntPtr(0));
+					PostMessage(hWnd, 0x0010, IntPtr.Zero, IntPtr.Zero);
 				}
 			}
 
