@@ -147,7 +147,7 @@ namespace otv
 
 			// PageDown and PageUp move the view one pixel down or up, returning true so the keys
 			// never reach the page.
-			if(keyData == (Keys.PageDown)) {
+			if(keyData == Keys.PageDown) {
 				iDisplayMode[iMode,5]++;
 				IE_Scroll(iDisplayMode[iMode,4],iDisplayMode[iMode,5]);
 				return true;
@@ -280,7 +280,7 @@ namespace otv
 
 		private void contextMenuStrip1_Opening(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			最小化ToolStripMenuItem.Checked = WindowState == FormWindowState.Minimized ? true : false;
+			最小化ToolStripMenuItem.Checked = WindowState == FormWindowState.Minimized;
 		}
 		/// <summary> 
 		/// 使用されているリソースに後処理を実行します。
